@@ -211,7 +211,7 @@ public class BallBehavior : MonoBehaviour
     public void ResetPerfectBlack()
     {
         ChangePerfectBlack(0);
-        ChangePerfectBlackStageTwo(0);
+        ChangePerfectBlackStageTwo(maxPerfectBlackStage);
     }
     public void ResetPerfectWhiteEnergy()
     {
@@ -301,6 +301,7 @@ public class BallBehavior : MonoBehaviour
             myRb.drag = 1f;
             canPush = false;
             pushing = true;
+            StartCoroutine(PushDownIfCan());
         }
         else if(perfectJump)
         {
@@ -312,10 +313,8 @@ public class BallBehavior : MonoBehaviour
             myRb.drag = 1f;
             canPush = false;
             pushing = true;
+            StartCoroutine(PushDownIfCan());
         }
-        // Started on every tap, even when neither branch ran; the loop only acts while pushing is
-        // true.
-        StartCoroutine(PushDownIfCan());
     }
     private IEnumerator PushDownIfCan()
     {
