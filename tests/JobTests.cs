@@ -36,12 +36,6 @@ public class JobTests
         return GameScene.ChildWith<PerfectBehavior>(block).transform.position.x - block.transform.position.x;
     }
 
-    private void PerfectLanding()
-    {
-        scene.Land(scene.SpawnWithPerfect(), true);
-        Host.Frames(25);
-    }
-
     private static void AssertBroken(BlockBehavior block)
     {
         Assert.Equal(RigidbodyConstraints2D.None, block.GetComponent<Rigidbody2D>().constraints);
@@ -134,7 +128,8 @@ public class JobTests
     {
         for (int i = 0; i < 15; i++)
         {
-            PerfectLanding();
+            scene.Land(scene.SpawnWithPerfect(), true);
+            Host.Frames(25);
         }
         scene.Land(scene.SpawnWithPerfect(), true);
         int score = Score;
