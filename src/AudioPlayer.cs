@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -14,30 +15,31 @@ public class AudioPlayer : MonoBehaviour
 
     public static void SuperJump()
     {
-        PlayOnce(FindObjectOfType<AudioPlayer>().superJumpClip);
+        PlayOnce(player => player.superJumpClip);
     }
     public static void Death()
     {
-        PlayOnce(FindObjectOfType<AudioPlayer>().deathClip);
+        PlayOnce(player => player.deathClip);
     }
     public static void JumpOver()
     {
-        PlayOnce(FindObjectOfType<AudioPlayer>().jumpOverClip);
+        PlayOnce(player => player.jumpOverClip);
     }
     public static void BlockDestuction()
     {
-        PlayOnce(FindObjectOfType<AudioPlayer>().blockDestructionClip);
+        PlayOnce(player => player.blockDestructionClip);
     }
     public static void Perfect()
     {
-        PlayOnce(FindObjectOfType<AudioPlayer>().perfectClip);
+        PlayOnce(player => player.perfectClip);
     }
     public static void BlockExplosion()
     {
-        PlayOnce(FindObjectOfType<AudioPlayer>().blockExplosionClip);
+        PlayOnce(player => player.blockExplosionClip);
     }
-    private static void PlayOnce(AudioClip clip)
+    private static void PlayOnce(Func<AudioPlayer, AudioClip> clip)
     {
-        FindObjectOfType<AudioPlayer>().GetComponent<AudioSource>().PlayOneShot(clip);
+        AudioPlayer player = FindObjectOfType<AudioPlayer>();
+        player.GetComponent<AudioSource>().PlayOneShot(clip(player));
     }
 }
