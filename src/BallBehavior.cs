@@ -328,9 +328,9 @@ public class BallBehavior : MonoBehaviour
     }
     private void PushUp()
     {
-        // Divides the landing velocity by 1.7 less the bonuses; e.g. with 3 jump-overs and 0
-        // blocks the divisor is 1.7-0.375=1.325, so the bounce keeps more speed.
-        myRb.velocity = myRb.velocity / (1.7f - ((jumpOverForceMult / 8) + (gameplayControl.GetBlocksDestroyed() / 600f)));
+        // Divides the landing velocity by 1.7 less the bonuses, but never by less than 1; e.g. with
+        // 3 jump-overs and 0 blocks the divisor is 1.7-0.375=1.325, so the bounce keeps more speed.
+        myRb.velocity = myRb.velocity / Mathf.Max(1f, 1.7f - ((jumpOverForceMult / 8) + (gameplayControl.GetBlocksDestroyed() / 600f)));
         // Adds a forward push that grows with blocks destroyed, e.g. 100 blocks add 0.5.
         myRb.velocity = new Vector3(myRb.velocity.x + (gameplayControl.GetBlocksDestroyed() / 200f), myRb.velocity.y);
         myRb.drag = 0f;

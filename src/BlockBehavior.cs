@@ -1,3 +1,4 @@
+using System.Linq;
 using Random = UnityEngine.Random;
 using UnityEngine;
 
@@ -207,7 +208,7 @@ public class BlockBehavior : MonoBehaviour
             if (Mathf.Abs(forceX) < 0.005)
             {
                 baseForceX = -baseForceX;
-                forceX = -baseForceX;
+                forceX = baseForceX;
             }
         }
         if (currentPerfect && canPerfectMove)
@@ -423,7 +424,7 @@ public class BlockBehavior : MonoBehaviour
             currentShard.transform.parent = transform;
         }
 
-        foreach (Transform child in transform)
+        foreach (Transform child in transform.Cast<Transform>().ToArray())
         {
             if (child.GetComponent<ShardBehavior>())
             {

@@ -87,6 +87,17 @@ public class JobTests
         Assert.Equal(60f, scene.Camera.fieldOfView);
         Assert.Equal(1, Count("Shock Wave"));
         Assert.Equal(RigidbodyConstraints2D.None, first.GetComponent<Rigidbody2D>().constraints);
+
+        for (int i = 0; i < 1000; i++)
+        {
+            scene.Control.IncreaseBlocksDestroyed();
+        }
+        BlockBehavior next = scene.SpawnNext();
+        Host.Tap();
+        Host.Frames(1);
+        dive = BallBody.velocity;
+        scene.Land(next);
+        Assert.Equal(-dive.y, BallBody.velocity.y, 4);
     }
 
     [Fact]
@@ -143,6 +154,7 @@ public class JobTests
         scene.JumpOver(scene.SpawnNext());
         Assert.Equal(score + 3 + 6, Score);
         Assert.False(passed.GetComponent<SpriteRenderer>().enabled);
+        Assert.DoesNotContain(passed.transform.Cast<Transform>(), t => t.GetComponent<ShardBehavior>());
         Host.Frames(15);
         Assert.Equal(0f, WhiteEnergy);
 

@@ -94,7 +94,7 @@ namespace UnityEngine
             obj.destroyed = true;
             scene.Remove(obj);
             obj.transform.parent = null;
-            foreach (Transform child in obj.transform)
+            foreach (Transform child in obj.transform.Cast<Transform>().ToList())
             {
                 Remove(child.gameObject);
             }

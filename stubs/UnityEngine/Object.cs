@@ -207,11 +207,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Walks a copy of the children, so a child may be unparented inside the loop.
+        /// Walks the live children by index, as the engine does: a child unparented inside the loop
+        /// moves the next one into its place, and that one is skipped.
         /// </summary>
         public IEnumerator GetEnumerator()
         {
-            return children.ToArray().GetEnumerator();
+            for (int i = 0; i < children.Count; i++)
+            {
+                yield return children[i];
+            }
         }
     }
 }
