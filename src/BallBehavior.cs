@@ -233,16 +233,16 @@ public class BallBehavior : MonoBehaviour
     }
     private void ChangePerfectBlack(int numb)
     {
-        var shape = ballsBlackParticle.main;
+        var main = ballsBlackParticle.main;
         // Size grows linearly with the count, e.g. 10 perfects give 10/15 ≈ 0.67.
-        shape.startSize = (float)numb / 15f;
+        main.startSize = numb / 15f;
     }
     private void ChangePerfectBlackStageTwo(int numb)
     {
-        var shape = ballsBlackParticleStageTwo.main;
+        var main = ballsBlackParticleStageTwo.main;
         // Offset by the first limit so stage two starts from zero, e.g. 15 perfects give
         // (15-10)/15 ≈ 0.33.
-        shape.startSize = (float)(numb - maxPerfectBlackStage) / 15f;
+        main.startSize = (numb - maxPerfectBlackStage) / 15f;
     }
     private void StartPush()
     {
