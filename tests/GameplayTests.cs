@@ -6,14 +6,14 @@ using Random = UnityEngine.Random;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each job of the game, played through the example's scene as the Unity player would.
+/// Each part of the game, played through the example's scene as the Unity player would.
 /// </summary>
-public class JobTests
+public class GameplayTests
 {
     private readonly GameScene scene;
     private readonly BlockBehavior first;
 
-    public JobTests()
+    public GameplayTests()
     {
         Random.InitState(5);
         scene = new GameScene();
@@ -277,7 +277,7 @@ public class JobTests
         Assert.Equal(faded, scene.Background.GetColor("_Color2"));
     }
 
-    // The rules that the jobs rest on.
+    // The rules that the game rests on.
 
     [Fact]
     public void TheJumpOverBonusStopsAtThree()
